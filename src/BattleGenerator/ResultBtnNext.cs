@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace BattleGenerator
+{
+    /// <summary>
+    /// Leaves the result screen for the main menu.
+    /// </summary>
+    public class ResultBtnNext : MonoBehaviour, IPointerUpHandler
+    {
+        public ResultBtnNext()
+        {
+        }
+
+        public void OnPointerUp(PointerEventData eventData)
+        {
+            SceneSwitcher.SwitchScene(Scene.MainMenu);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace BattleGenerator
+{
+    /// <summary>
+    /// Writes the current battle's gold reward when enabled.
+    /// </summary>
+    public class TournamentShowGold : MonoBehaviour
+    {
+        public TournamentShowGold()
+        {
+        }
+
+        private void OnEnable()
+        {
+            GetComponent<Text>().text = TournamentAdapterStatic.GetCurrentBattle().GoldReward.ToString();
+        }
+    }
+}

@@ -58,27 +58,27 @@ public class BotConfigurator : MonoBehaviour {
 					index += RPGObjectsAsset.Instance.Clothes.Length / 2;
 				}
 			} 
-			hum.ClosedOnHuman.TryCarryObject (CarringType.TORSO, RPGObjectsAsset.Instance.GetCloth(index));
+			hum.ClosedOnHuman.TryCarryObject (CarringType.Clothes, RPGObjectsAsset.Instance.GetCloth(index));
 		}
 		// A two-hand axe takes precedence, and the sword and shield are ignored whenever TwoHand
 		// is set.
 		if (TwoHand < 0) {
 			if (OneHand >= 0) {
-				hum.ClosedOnHuman.TryCarryObject (CarringType.RIGHTHAND, RPGObjectsAsset.Instance.GetWeapon(OneHand,WeaponType.SWORD));
+				hum.ClosedOnHuman.TryCarryObject (CarringType.RightWeapon, RPGObjectsAsset.Instance.GetWeapon(OneHand,WeaponType.CloseCombat));
 			}
 			if (Shield >= 0) {
 				int index = Shield;
 				// The same half-shift is applied to shields for fraction 2.
 				if (Fraction == 2) {
-					if (index < RPGObjectsAsset.Instance.GetWeaponsCount(WeaponType.SHIELD) / 2) {
-						index += RPGObjectsAsset.Instance.GetWeaponsCount(WeaponType.SHIELD)/ 2;
+					if (index < RPGObjectsAsset.Instance.GetWeaponsCount(WeaponType.Shield) / 2) {
+						index += RPGObjectsAsset.Instance.GetWeaponsCount(WeaponType.Shield)/ 2;
 					}
 				} 
-				hum.ClosedOnHuman.TryCarryObject (CarringType.LEFTHAND, RPGObjectsAsset.Instance.GetWeapon(index,WeaponType.SHIELD));
+				hum.ClosedOnHuman.TryCarryObject (CarringType.LeftWeapon, RPGObjectsAsset.Instance.GetWeapon(index,WeaponType.Shield));
 			}
 		}
 		else {
-			hum.ClosedOnHuman.TryCarryObject (CarringType.TWOHANDS, RPGObjectsAsset.Instance.GetWeapon(TwoHand,WeaponType.AXE));
+			hum.ClosedOnHuman.TryCarryObject (CarringType.TwoHandWeapon, RPGObjectsAsset.Instance.GetWeapon(TwoHand,WeaponType.TwoHanded));
 		}
 		InteractiveObject inter=AdapterRPGtoTPC.SpawnerRPGObjects.Spawn (hum);
 		// The AI mask is set after spawning; each ability adds a distinct bit: block 1, dodge 2,

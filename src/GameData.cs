@@ -54,9 +54,9 @@ public class GameData
     {
         _mainCharacter = new DZ_RPG_Engine.HumanCharacter(Vector3.zero, new Quaternion(), 3, 10, 80);
         _mainCharacter.ControlledByPlayer = true;
-        var weaponSwordLight1 = DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(3, DZ_RPG_Engine.WeaponType.Heavy);
+        var weaponSwordLight1 = DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(3, DZ_RPG_Engine.WeaponType.CloseCombat);
         AddPurchasedItem(weaponSwordLight1);
-        _mainCharacter.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.ClosedInWeaponHand, weaponSwordLight1);
+        _mainCharacter.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.RightWeapon, weaponSwordLight1);
 
     }
     
@@ -158,10 +158,10 @@ public class GameData
                 GetGameData().MainCharacter.MaxHealth += 5;
                 GetGameData().MainCharacter.MaxEndurence += 5;
 
-                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(4, DZ_RPG_Engine.WeaponType.Heavy));
-                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(7, DZ_RPG_Engine.WeaponType.Heavy));
+                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(4, DZ_RPG_Engine.WeaponType.CloseCombat));
+                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(7, DZ_RPG_Engine.WeaponType.CloseCombat));
                 GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(1, DZ_RPG_Engine.WeaponType.TwoHanded));
-                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(0, DZ_RPG_Engine.WeaponType.Light));
+                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(0, DZ_RPG_Engine.WeaponType.Shield));
 
                 GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetCloth(0));   
 
@@ -180,10 +180,10 @@ public class GameData
                 GetGameData().MainCharacter.MaxHealth += 10;
                 GetGameData().MainCharacter.MaxEndurence += 10;
 
-                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(4, DZ_RPG_Engine.WeaponType.Heavy)); 
-                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(7, DZ_RPG_Engine.WeaponType.Heavy)); 
+                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(4, DZ_RPG_Engine.WeaponType.CloseCombat)); 
+                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(7, DZ_RPG_Engine.WeaponType.CloseCombat)); 
                 GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(1, DZ_RPG_Engine.WeaponType.TwoHanded)); 
-                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(0, DZ_RPG_Engine.WeaponType.Light));
+                GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(0, DZ_RPG_Engine.WeaponType.Shield));
 
                 GetGameData().AddPurchasedItem(DZ_RPG_Engine.RPGObjectsAsset.Instance.GetCloth(0));
 

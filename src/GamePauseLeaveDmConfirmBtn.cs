@@ -1,6 +1,5 @@
 #region
 
-using AnalyticsTracker;
 using BattleGenerator;
 using UnityEngine.EventSystems;
 

@@ -1,6 +1,5 @@
 #region
 
-using AnalyticsTracker;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

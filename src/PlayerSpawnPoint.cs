@@ -2,7 +2,6 @@
 
 using AdapterRPGtoTPC;
 using DZ_RPG_Engine;
-using TPC_Controller.MyThirdPersonCharacter;
 using UnityEngine;
 
 #endregion

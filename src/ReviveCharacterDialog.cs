@@ -5,7 +5,6 @@ using TPC_Controller;
 using UnityEngine.UI;
 using System;
 using PrilaVo.AdvertisingManager;
-using UnityEngine.Advertisements;
 
 public class ReviveCharacterDialog : MonoBehaviour
 {

@@ -13,6 +13,7 @@ public class SceneSwitcher : MonoBehaviour
 
     public void Start()
     {
+        Saver.StartSaverInitializer(CloudSaveType.AndroidDeviceId);
         if (_sceneToSwitchTo == Scene.LoadingScreen)
         {
              MediatorUnityAnalytics.SendEvent("Start_Application", AnalyticEventOnBtnUp.dictionryForAnalityc);

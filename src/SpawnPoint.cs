@@ -33,18 +33,18 @@ public class SpawnPoint : MonoBehaviour
             if (humanData.FractionMask == 2) plus = 3;
             if (Random.value > 0.66f)
             {
-                humanData.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.ClosedInArmor,
+                humanData.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.Clothes,
                              new DZ_RPG_Engine.ClothArmor(Vector3.zero, new Quaternion(), 0.5f, 1+plus, 5f));
             }
             else
             if (Random.value > 0.33f)
             {
-                humanData.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.ClosedInArmor,
+                humanData.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.Clothes,
                              new DZ_RPG_Engine.ClothArmor(Vector3.zero, new Quaternion(), 0.3f, 0 + plus, 5f));
             }
             else
             {
-                humanData.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.ClosedInArmor,
+                humanData.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.Clothes,
                              new DZ_RPG_Engine.ClothArmor(Vector3.zero, new Quaternion(), 0.7f, 2 + plus, 5f));
             }
         }

@@ -98,14 +98,14 @@ namespace BattleGenerator
             DZ_RPG_Engine.RPGGameObject obj = null;
             foreach (DZ_RPG_Engine.CarredObject c in GameData.GetGameData().MainCharacter.ClosedOnHuman.AllCarringObjects)
             {
-                if (c.UsedClosingType == DZ_RPG_Engine.CarringType.CloseCombat)
+                if (c.UsedClosingType == DZ_RPG_Engine.CarringType.RightWeapon)
                 {
                     obj = c.CarredRPGGameObject;
                 }
             }
             // The current close-combat item is released before the new weapon goes into that slot.
             GameData.GetGameData().MainCharacter.ClosedOnHuman.Breake(obj);
-            GameData.GetGameData().MainCharacter.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.CloseCombat, wpn);
+            GameData.GetGameData().MainCharacter.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.RightWeapon, wpn);
 
             // Saved once, after the gold change and the equip.
             GameData.GetGameData().Save();

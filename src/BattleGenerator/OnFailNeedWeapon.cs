@@ -55,7 +55,7 @@ namespace BattleGenerator
                             Weapon w = co.CarredRPGGameObject as Weapon;
                             if (w != null)
                             {
-                                if (w.Weapon_Type == WeaponType.CloseCombat || w.Weapon_Type == WeaponType.Handgun)
+                                if (w.Weapon_Type == WeaponType.CloseCombat || w.Weapon_Type == WeaponType.TwoHanded)
                                 {
                                     // Only close-combat and handgun weapons count; the last one
                                     // found wins.

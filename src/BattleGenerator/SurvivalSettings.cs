@@ -12,6 +12,7 @@ namespace BattleGenerator
         private void OnEnable()
         {
             GameData.OnGoldChanged += OnGoldChanged;
+            CheckEnoughGold();
         }
 
         private void OnDisable()
@@ -24,6 +25,7 @@ namespace BattleGenerator
 
         void OnGoldChanged(int gold)
         {
+            CheckEnoughGold();
         }
 
         /// <summary>

@@ -524,12 +524,12 @@ namespace BattleGenerator
                 {
                     try
                     {
-                        newHum.ClosedOnHuman.TryCarryObject(CarringType.RightWeapon, RPGObjectsAsset.Instance.GetWeapon(botConfiguration.OneHand, WeaponType.Retracted));
+                        newHum.ClosedOnHuman.TryCarryObject(CarringType.RightWeapon, RPGObjectsAsset.Instance.GetWeapon(botConfiguration.OneHand, WeaponType.CloseCombat));
                     }
                     catch (System.Exception)
                     {
                         // выдаем лучшее сравнительно с настройками
-                        newHum.ClosedOnHuman.TryCarryObject(CarringType.RightWeapon, RPGObjectsAsset.Instance.GetBestWeapon(WeaponType.Retracted));
+                        newHum.ClosedOnHuman.TryCarryObject(CarringType.RightWeapon, RPGObjectsAsset.Instance.GetBestWeapon(WeaponType.CloseCombat));
                     }
                 }
 

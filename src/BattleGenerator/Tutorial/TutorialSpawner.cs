@@ -61,9 +61,9 @@ namespace BattleGenerator.Tutorial
 
             // The huge value in the player's stats keeps the player effectively unkillable.
             var generator = new DZ_RPG_Engine.HumanCharacter(spawnPosition, spawnRotation, 3, 1000000000, 80);
-            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.Cloth, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetCloth(2));
-            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.RightHand, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(4, DZ_RPG_Engine.WeaponType.Sword));
-            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.LeftHand, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(0, DZ_RPG_Engine.WeaponType.Shield));
+            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.Clothes, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetCloth(2));
+            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.RightWeapon, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(4, DZ_RPG_Engine.WeaponType.CloseCombat));
+            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.LeftWeapon, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(0, DZ_RPG_Engine.WeaponType.Shield));
             generator.ControlledByPlayer = true;
             generator.FractionMask = 1;
             generator.MaxEndurence = 100;
@@ -77,9 +77,9 @@ namespace BattleGenerator.Tutorial
             var spawnRotation = _enemieSpawnPoint.rotation;
 
             var generator = new DZ_RPG_Engine.HumanCharacter(spawnPosition, spawnRotation, 5, 10, 80);
-            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.Cloth, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetCloth(2));
-            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.RightHand, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(4, DZ_RPG_Engine.WeaponType.Sword));
-            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.LeftHand, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(0, DZ_RPG_Engine.WeaponType.Shield));
+            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.Clothes, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetCloth(2));
+            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.RightWeapon, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(4, DZ_RPG_Engine.WeaponType.CloseCombat));
+            generator.ClosedOnHuman.TryCarryObject(DZ_RPG_Engine.CarringType.LeftWeapon, DZ_RPG_Engine.RPGObjectsAsset.Instance.GetWeapon(0, DZ_RPG_Engine.WeaponType.Shield));
             generator.FractionMask = 2;
             generator.MaxSterngth = 9;
             generator.MaxEndurence = 6;

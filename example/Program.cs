@@ -27,7 +27,6 @@ static class Program
         Scenes.Register();
         Console.WriteLine(Help);
         Host.LoadScene(0);
-        Host.Frame();
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -124,7 +123,8 @@ static class Program
     // The active objects, their texts, buttons and fighters.
     static void Show()
     {
-        Console.WriteLine("scene " + SceneManager.activeSceneBuildIndex + (Time.timeScale != 1 ? ", time scale " + Time.timeScale : ""));
+        Console.WriteLine("scene " + SceneManager.activeSceneBuildIndex + (Time.timeScale != 1 ? ", time scale " + Time.timeScale : "")
+                          + (Screen.sleepTimeout == SleepTimeout.NeverSleep ? ", screen never sleeps" : ""));
         foreach (var root in Host.ActiveRoots.Where(r => !r.name.StartsWith("~"))) Print(root.transform, 1);
     }
 
@@ -139,13 +139,20 @@ static class Program
         var image = g.GetComponent<Image>();
         if (image != null && image.sprite != null) s.Append(" <" + image.sprite.name + ">");
         if (image != null && image.fillAmount < 1) s.Append(" fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
-        if ((image != null && image.color.a < 1) || (text != null && text.color.a < 1)) s.Append(" (dim)");
+        var color = image != null ? image.color : text != null ? text.color : Color.white;
+        if (color != Color.white) s.Append(" colour " + color);
+        var outline = g.GetComponent<Outline>();
+        if (outline != null && outline.enabled) s.Append(" outline " + outline.effectColor);
+        var turned = Quaternion.Angle(Quaternion.identity, t.localRotation);
+        if (turned > 0.5f) s.Append(" turned " + turned.ToString("0", CultureInfo.InvariantCulture) + " deg");
         var fighter = g.GetComponent<HumanAdapter>();
         if (fighter != null)
         {
             var h = fighter.HumanRPGObject;
             s.Append(string.Format(CultureInfo.InvariantCulture, " hp {0:0.#}/{1:0.#}, team {2}, {3} at ({4:0.#}, {5:0.#})", h.CurrentHealth, h.MaxHealth, h.FractionMask,
                 g.GetComponent<TPC_Controller.DZInteractiveObject.Human>().State, t.position.x, t.position.z));
+            foreach (var cloth in h.ClosedOnHuman.AllCarringObjects.Select(c => c.CarredRPGGameObject).OfType<DZ_RPG_Engine.ClothArmor>())
+                s.Append(", wears cloth " + cloth.Appearance);
         }
         Console.WriteLine(s);
         foreach (Transform child in t)

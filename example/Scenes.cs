@@ -411,16 +411,17 @@ static class Scenes
         Kit.Label(needed.transform, "Text", "Gold missing:");
         var taken = Kit.Label(h, "MaceTaken", "The mace is in your hand!", false).gameObject;
         var buttons = Kit.Obj(h, "MaceButtons");
-        GameObject MaceButton(string name, string label)
+        GameObject MaceButton(string name, string label, bool active = true)
         {
             var b = Kit.Button(buttons.transform, name, label).gameObject;
+            b.SetActive(active);
             Kit.Add<OnFailNWBuyMace>(b, new { _toHide = new[] { buttons }, _toShow = new[] { taken } });
             return b;
         }
         Kit.Add<OnFailNeedGold>(help, new
         {
             _nededGoldObject = needed, _nededGoldText = Kit.Label(needed.transform, "Amount"),
-            _btnBuy = MaceButton("BuyMace", "Buy the mace: 120 gold"), _btnForAds = MaceButton("MaceForVideo", "Mace for a video"), _btnEquip = MaceButton("EquipMace", "Take the mace")
+            _btnBuy = MaceButton("BuyMace", "Buy the mace: 120 gold"), _btnForAds = MaceButton("MaceForVideo", "Mace for a video"), _btnEquip = MaceButton("EquipMace", "Take the mace", false)
         });
         Kit.Add<OnFailNeedWeapon>(p, new { _needWeaponWindow = help });
         ExitButtons(t, true);

@@ -66,6 +66,7 @@ namespace PlayFab
 
         static void Login(string kind, string id, bool? create, Action<LoginResult> onSuccess, Action<PlayFabError> onError)
         {
+            if (!Reachable(onError)) return;
             if (string.IsNullOrEmpty(id)) { Fail(onError, "Invalid input parameters: " + kind + " id is empty"); return; }
             var server = Server;
             bool created = false;
@@ -82,8 +83,16 @@ namespace PlayFab
             onSuccess?.Invoke(new LoginResult { PlayFabId = playFabId, NewlyCreated = created });
         }
 
+        static bool Reachable(Action<PlayFabError> onError)
+        {
+            bool online = UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable;
+            if (!online) Fail(onError, "Cannot connect to the server");
+            return online;
+        }
+
         static bool LoggedIn(Action<PlayFabError> onError)
         {
+            if (!Reachable(onError)) return false;
             if (_player == null) Fail(onError, "Must be logged in to call this method");
             return _player != null;
         }

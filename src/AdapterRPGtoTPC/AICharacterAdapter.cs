@@ -75,12 +75,12 @@ namespace AdapterRPGtoTPC
             if (targetSwings && !_answeredSwing)
             {
                 _answeredSwing = true;
-                if (Can(1) && attacks.BlockStart != null && Random.value < 0.5f)
+                if (Can(1) && attacks.BlockStart != null && Random.value < 0.3f)
                 {
                     attacks.BlockStart.StartAction(null);
                     return;
                 }
-                if (Can(2) && Random.value < 0.5f)
+                if (Can(2) && Random.value < 0.3f)
                 {
                     if (Random.value < 0.5f) move.DodgeToLeft(); else move.DodgeToRight();
                     return;
@@ -89,7 +89,7 @@ namespace AdapterRPGtoTPC
             _answeredSwing &= targetSwings;
 
             if (_cooldown > 0) return;
-            _cooldown = Random.Range(1f, 2f);
+            _cooldown = Random.Range(1.2f, 2.2f);
             if (Can(4) && attacks.StartPrepering != null && Random.value < 0.25f)
             {
                 attacks.StartPrepering.StartAction(null);

@@ -135,7 +135,7 @@ namespace TPC_Controller.DZInteractiveObject
         public const float KickTime = 0.3f;
         public const float ChargeTime = 0.6f;
         public const float ChargedHoldTime = 3f;
-        public const float BlockTime = 2.5f;
+        public const float BlockTime = 1.5f;
         public const float DodgeTime = 0.4f;
         public const float DodgeDistance = 2f;
         public const float WalkSpeed = 3f;

@@ -20,7 +20,6 @@ static class Program
 
     static void Main(string[] args)
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture;
         var save = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
         Application.persistentDataPath = save;
         PlayFab.PlayFabSettings.LocalAccountsFile = save.TrimEnd('/') + "-cloud.json";

@@ -72,6 +72,20 @@ static class Game
     }
 
     /// <summary>
+    /// In this process: a new save folder and an empty scene at normal speed, nothing pending.
+    /// </summary>
+    public static string FreshScene()
+    {
+        var save = NewSave();
+        Application.persistentDataPath = save;
+        GameData.Unload();
+        Host.Scenes[99] = () => { };
+        Host.LoadScene(99);
+        Time.timeScale = 1;
+        return save;
+    }
+
+    /// <summary>
     /// The saved game, read by the game's own code.
     /// </summary>
     public static GameData Saved(string save)

@@ -54,6 +54,7 @@ public class JobTests
         Assert.Contains("[Analytics] Tutorial_Step_ForceAttack", played);
         Assert.Contains("[Analytics] Tutorial_Step_Finish", played);
         Assert.Contains("scene 4", Game.LastShow(played));
+        Assert.Contains("BattlePanel(Clone)", Game.LastShow(played));
         Assert.Equal(1, Game.Saved(save).TutorialProgress);
 
         var skipped = Game.NewSave();

@@ -276,10 +276,10 @@ static class Scenes
 
     // ---------------------------------------------------------------- battles
 
-    static GameObject Hud(out TPCStaticActionListner listener)
+    static GameObject Hud()
     {
         var hud = Kit.Root("HUD");
-        listener = Kit.Add<TPCStaticActionListner>(hud);
+        var listener = Kit.Add<TPCStaticActionListner>(hud);
         var attack = Kit.Button(hud.transform, "Attack", "Attack");
         Kit.Trigger(attack.gameObject, EventTriggerType.PointerDown, listener, "OnAttackDown");
         Kit.Trigger(attack.gameObject, EventTriggerType.PointerUp, listener, "OnAttackUp");
@@ -318,7 +318,7 @@ static class Scenes
         Points(freeForAll.transform, "Point", Enumerable.Range(0, 6).Select(i => new Vector3(12 * Mathf.Sin(i * Mathf.PI / 3), 0, 12 * Mathf.Cos(i * Mathf.PI / 3))).ToArray());
         Kit.Add<DeathMathSpawnSystem>(freeForAll, new { ReviveDialogPrefab = ReviveDialog() });
 
-        var hud = Hud(out _);
+        var hud = Hud();
         var score = Kit.Obj(hud.transform, "Score");
         Kit.Add<ShowerCurrentFrags>(Kit.Label(score.transform, "Kills").gameObject);
         Kit.Add<ShowerCurrentEnemies>(Kit.Label(score.transform, "EnemiesLeft").gameObject);
@@ -487,7 +487,7 @@ static class Scenes
             ReviveDialogPrefab = ReviveDialog(),
             MessageCanvasPrefab = Kit.Prefab("WaveMessage", m => Kit.Label(m.transform, "Text"))
         });
-        var hud = Hud(out _);
+        var hud = Hud();
         Kit.Add<ShowerCurrentTime>(Kit.Label(hud.transform, "Time").gameObject);
         Kit.Add<ShowerCurrentEnemies>(Kit.Label(hud.transform, "Reward").gameObject, new { SurvivalSpawnSystem = survival });
         Kit.Add<ShowerCurrentSurvivalState>(Kit.Label(hud.transform, "Phase").gameObject, new { SurvivalSpawnSystem = survival });
@@ -512,7 +512,7 @@ static class Scenes
         Kit.Add<TestCharacterC>(Kit.Obj(w, "DressTest", position: V(-12, -12)));
         Kit.Add<SerialTest>(Kit.Obj(w, "SerialTest"));
         Kit.Add<SurvivalBotsConfigurationTest>(Kit.Obj(w, "BotTable"));
-        var hud = Hud(out _);
+        var hud = Hud();
         Kit.Button(hud.transform, "SpawnBot", "Spawn a bot", bots, "SpawnBot");
         Kit.Activate();
     }

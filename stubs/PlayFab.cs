@@ -69,18 +69,16 @@ namespace PlayFab
             if (!Reachable(onError)) return;
             if (string.IsNullOrEmpty(id)) { Fail(onError, "Invalid input parameters: " + kind + " id is empty"); return; }
             var server = Server;
-            bool created = false;
             if (!server.Logins.TryGetValue(kind + ":" + id, out var playFabId))
             {
                 if (create != true) { Fail(onError, "User not found"); return; }
                 playFabId = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant();
                 server.Logins[kind + ":" + id] = playFabId;
                 server.Accounts.Add(new Account { PlayFabId = playFabId });
-                created = true;
                 Keep();
             }
             _player = server.Accounts.First(a => a.PlayFabId == playFabId);
-            onSuccess?.Invoke(new LoginResult { PlayFabId = playFabId, NewlyCreated = created });
+            onSuccess?.Invoke(new LoginResult { PlayFabId = playFabId });
         }
 
         static bool Reachable(Action<PlayFabError> onError)
@@ -131,7 +129,6 @@ namespace PlayFab
         {
             if (!LoggedIn(errorCallback)) return;
             foreach (var pair in request.Data ?? new Dictionary<string, string>()) _player.Data[pair.Key] = pair.Value;
-            foreach (var key in request.KeysToRemove ?? new List<string>()) _player.Data.Remove(key);
             _player.DataVersion++;
             Keep();
             resultCallback?.Invoke(new UpdateUserDataResult { DataVersion = _player.DataVersion });
@@ -170,7 +167,7 @@ namespace PlayFab
             if (!LoggedIn(errorCallback)) return;
             resultCallback?.Invoke(new GetLeaderboardResult
             {
-                Leaderboard = Ranking(request.StatisticName, false).Skip(request.StartPosition).Take(request.MaxResultsCount ?? 10).ToList()
+                Leaderboard = Ranking(request.StatisticName, false).Take(request.MaxResultsCount ?? 10).ToList()
             });
         }
 
@@ -189,22 +186,22 @@ namespace PlayFab
 
 namespace PlayFab.ClientModels
 {
-    public class LoginResult { public string PlayFabId; public bool NewlyCreated; }
-    public class LoginWithCustomIDRequest { public string TitleId; public string CustomId; public bool? CreateAccount; }
-    public class LoginWithAndroidDeviceIDRequest { public string TitleId; public string AndroidDeviceId; public bool? CreateAccount; }
+    public class LoginResult { public string PlayFabId; }
+    public class LoginWithCustomIDRequest { public string CustomId; public bool? CreateAccount; }
+    public class LoginWithAndroidDeviceIDRequest { public string AndroidDeviceId; public bool? CreateAccount; }
     public class LoginWithGoogleAccountRequest { public string TitleId; public string ServerAuthCode; public bool? CreateAccount; }
-    public class LoginWithGameCenterRequest { public string TitleId; public string PlayerId; public bool? CreateAccount; }
+    public class LoginWithGameCenterRequest { public string PlayerId; public bool? CreateAccount; }
     public class UpdateUserTitleDisplayNameRequest { public string DisplayName; }
     public class UpdateUserTitleDisplayNameResult { public string DisplayName; }
 
     public enum UserDataPermission { Private, Public }
-    public class UserDataRecord { public string Value; public DateTime LastUpdated; public UserDataPermission? Permission; }
-    public class GetUserDataRequest { public List<string> Keys; public uint? IfChangedFromDataVersion; public string PlayFabId; }
+    public class UserDataRecord { public string Value; }
+    public class GetUserDataRequest { public List<string> Keys; public uint? IfChangedFromDataVersion; }
     public class GetUserDataResult { public Dictionary<string, UserDataRecord> Data; public uint DataVersion; }
-    public class UpdateUserDataRequest { public Dictionary<string, string> Data; public List<string> KeysToRemove; public UserDataPermission? Permission; }
+    public class UpdateUserDataRequest { public Dictionary<string, string> Data; public UserDataPermission? Permission; }
     public class UpdateUserDataResult { public uint DataVersion; }
 
-    public class StatisticValue { public string StatisticName; public int Value; public uint Version; }
+    public class StatisticValue { public string StatisticName; public int Value; }
     public class StatisticUpdate { public string StatisticName; public int Value; }
     public class GetPlayerStatisticsRequest { public List<string> StatisticNames; }
     public class GetPlayerStatisticsResult { public List<StatisticValue> Statistics; }
@@ -212,8 +209,8 @@ namespace PlayFab.ClientModels
     public class UpdatePlayerStatisticsResult { }
 
     public class PlayerLeaderboardEntry { public string DisplayName; public string PlayFabId; public int Position; public int StatValue; }
-    public class GetLeaderboardRequest { public string StatisticName; public int? MaxResultsCount; public int StartPosition; }
+    public class GetLeaderboardRequest { public string StatisticName; public int? MaxResultsCount; }
     public class GetLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-    public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; public string PlayFabId; }
+    public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; }
     public class GetLeaderboardAroundPlayerResult { public List<PlayerLeaderboardEntry> Leaderboard; }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public virtual string name { get => _name; set => _name = value; }
         public override string ToString() => name;
-        public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         // As in Unity, a destroyed object compares equal to null and reads as false.
         public static bool operator ==(Object a, Object b)
@@ -26,7 +25,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
         public static void Destroy(Object obj, float t = 0f) { if (!(obj is null)) Engine.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (!(obj is null)) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj) => Engine.KeepOnLoad(obj);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, true);
@@ -141,14 +139,11 @@ namespace UnityEngine
             invokes.Add(new Invocation { Method = methodName, Time = UnityEngine.Time.time + time, Repeat = repeatRate });
         public void CancelInvoke() => invokes.Clear();
         public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.Method == methodName);
-        public bool IsInvoking(string methodName) => invokes.Any(i => i.Method == methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.Coroutines.Where(c => c.Routine == routine)) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in Engine.Coroutines.Where(c => c.Owner == this)) c.done = true; }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

@@ -55,12 +55,9 @@ namespace UnityEngine
             get => _parent is null ? localRotation : _parent.rotation * localRotation;
             set => localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => Vector3.Scale(ParentScale, localScale);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -69,17 +66,8 @@ namespace UnityEngine
             var q = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(q.x / s.x, q.y / s.y, q.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public void Translate(Vector3 d) => position += rotation * d;
-        public void LookAt(Vector3 target)
-        {
-            var d = target - position;
-            if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d);
-        }
 
         public Transform Find(string path)
         {
@@ -88,8 +76,6 @@ namespace UnityEngine
                 if ((t = t.children.FirstOrDefault(c => c.name == part)) is null) return null;
             return t;
         }
-        public bool IsChildOf(Transform p) { for (var t = this; !(t is null); t = t._parent) if (t == p) return true; return false; }
-        public void SetAsLastSibling() { if (_parent is null) return; _parent.children.Remove(this); _parent.children.Add(this); }
 
         // This transform and its descendants, depth first; below this one, objects set inactive are
         // left out (with their children) unless asked for.
@@ -105,7 +91,5 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Rect rect = new Rect(0, 0, 100, 100);
-        public Vector2 sizeDelta { get => new Vector2(rect.width, rect.height); set => rect = new Rect(rect.x, rect.y, value.x, value.y); }
-        public Vector2 anchoredPosition { get => new Vector2(localPosition.x, localPosition.y); set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
     }
 }

@@ -31,8 +31,6 @@ namespace UnityEngine.Events
 
         public void AddPersistentListener(Object target, string methodName, params object[] arguments) =>
             _persistent.Add(new PersistentCall { target = target, methodName = methodName, arguments = arguments });
-        public int GetPersistentEventCount() => _persistent.Count;
-        public void RemoveAllListeners() => listeners.Clear();
 
         // Instantiate's copy: the scene-bound listeners, aimed at the copies; runtime ones are not kept.
         internal UnityEventBase CloneRemapped(Func<Object, Object> remap)
@@ -143,7 +141,7 @@ namespace UnityEngine.EventSystems
 namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour { public Color color = Color.white; }
-    public class Text : Graphic { public string text = ""; public int fontSize = 14; }
+    public class Text : Graphic { public string text = ""; }
     public class Image : Graphic
     {
         public Sprite sprite;
@@ -154,17 +152,13 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
-        };
+        public Color pressedColor;
     }
 
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-        public ColorBlock colors = ColorBlock.defaultColorBlock;
+        public ColorBlock colors = new ColorBlock { pressedColor = new Color(0.78f, 0.78f, 0.78f) };
     }
 
     // A click invokes onClick only while the button is interactable and active.

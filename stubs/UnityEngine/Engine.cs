@@ -232,19 +232,12 @@ namespace UnityEngine
         // its serializable fields copied, references into the copied hierarchy pointing at the copies.
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
-            var src = original as GameObject ?? (original as Component)?.gameObject;
+            var src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            if (src is null)
-            {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, map);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             var pairs = new List<(Component, Component)>();
             GameObject CopyObject(GameObject s)
             {
-                var d = new GameObject(s.name) { active = s.active, tag = s.tag, layer = s.layer };
+                var d = new GameObject(s.name) { active = s.active, tag = s.tag };
                 if (s.transform is RectTransform rt) d.AddComponent<RectTransform>().rect = rt.rect;
                 var dt = d.transform;
                 dt.localPosition = s.transform.localPosition; dt.localRotation = s.transform.localRotation; dt.localScale = s.transform.localScale;

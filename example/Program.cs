@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.Json;
 using AdapterRPGtoTPC;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -23,6 +24,11 @@ static class Program
         var save = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
         Application.persistentDataPath = save;
         PlayFab.PlayFabSettings.LocalAccountsFile = save.TrimEnd('/') + "-cloud.json";
+        // What the remote-config service sends: one flat JSON object of key to number or string.
+        var remote = save.TrimEnd('/') + "-remote.json";
+        if (File.Exists(remote))
+            RemoteSettings.SetValues(JsonSerializer.Deserialize<System.Collections.Generic.Dictionary<string, JsonElement>>(File.ReadAllText(remote))
+                .ToDictionary(p => p.Key, p => p.Value.ValueKind == JsonValueKind.Number ? (object)p.Value.GetDouble() : p.Value.GetString()));
         Scenes.Register();
         Console.WriteLine(Help);
         Host.LoadScene(0);

@@ -392,18 +392,17 @@ public class JobTests
     [Fact]
     public void Job20_RemoteSettingsReplaceTheStoryAndAfterStoryBattlesGoOn()
     {
-        var remote = new System.Collections.Generic.Dictionary<string, object>
+        string Remote(int version)
         {
-            { "remoteSettingsVersion", 1 }, { "battleCount", 2 }, { "battle0", "500|2|8||1" }, { "battle1", "600|3|||0:1" }
-        };
-        void Remote(Func<string, Type> type) => type("UnityEngine.RemoteSettings").GetMethod("SetValues").Invoke(null, new object[] { remote });
-        var played = Game.Play(Game.Save(), "wait 1;tap League1;show", setup: Remote);
+            var save = Game.Save();
+            File.WriteAllText(save + "-remote.json", "{\"remoteSettingsVersion\": " + version + ", \"battleCount\": 2, \"battle0\": \"500|2|8||1\", \"battle1\": \"600|3|||0:1\"}");
+            return save;
+        }
+        var played = Game.Play(Remote(1), "wait 1;tap League1;show");
         Assert.Contains("Reward \"500\"", Game.LastShow(played));
         Assert.Contains("Title \"Stone Circle\"", Game.LastShow(played));
         Assert.Contains("Allies \"2\"", Game.LastShow(played));
-
-        remote["remoteSettingsVersion"] = 2;
-        Assert.Contains("Reward \"50\"", Game.LastShow(Game.Play(Game.Save(), "wait 1;tap League1;show", setup: Remote)));
+        Assert.Contains("Reward \"50\"", Game.LastShow(Game.Play(Remote(2), "wait 1;tap League1;show")));
 
         var afterStory = Game.Play(Game.Save(d => { d.CurrentProgress = 17; d.AfterStoryProgress = 3; }), "wait 1;tap League3;show;tap Start;wait 1;show");
         var panel = afterStory.Split("> show")[1];

@@ -179,7 +179,11 @@ public class CloudSaver
 
     private void LoadDataPrivate(Action onFinished)
     {
-        if (!_isConnected) return;
+        if (!_isConnected)
+        {
+            onFinished();
+            return;
+        }
 
         PlayFabClientAPI.GetUserData(new GetUserDataRequest()
         {

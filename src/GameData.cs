@@ -228,6 +228,7 @@ public class GameData
 			{
 				_instance = new GameData();
 				MessagesManager.ShowDialog(string.Empty, XLocalization.Get("errorSavingMessage") );
+				stream.Dispose();
 				_instance.Save();
 			}
 			else
@@ -277,6 +278,7 @@ public class GameData
 				{
 				_instance = new GameData();
 				MessagesManager.ShowDialog(string.Empty, XLocalization.Get("errorSavingMessage") );
+				stream.Dispose();
 				_instance.Save();
 				}
 				else

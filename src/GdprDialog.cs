@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Asks for consent on first run or after a rejection; a prior decision is accepted silently.
+/// Asks for consent in the EU, or where the country is unknown, until the player has accepted; a
+/// prior acceptance is kept silently.
 /// </summary>
 public class GdprDialog : MonoBehaviour
 {
@@ -16,7 +17,6 @@ public class GdprDialog : MonoBehaviour
         GeoCountry geoCountry = GetComponent<GeoCountry>();
         switch (state)
         {
-            case GdprState.NotEuCountry:
             case GdprState.Accepted:
                 // Already decided: an EU country or failed detection counts as accepted without
                 // asking again.
@@ -26,8 +26,10 @@ public class GdprDialog : MonoBehaviour
                 break;
 
             case GdprState.NotChecked:
+            case GdprState.NotEuCountry:
             case GdprState.Rejected:
-                // Undecided: an EU country or failed detection shows the dialog instead.
+                // Undecided, or only seen outside the EU before: an EU country or failed detection
+                // shows the dialog instead.
                 geoCountry.OnCountryApproved += CountryApproved;
                 geoCountry.OnGDPRCountryDetected += CountryRejected;
                 geoCountry.OnFailedDetectCountry += CountryRejected;

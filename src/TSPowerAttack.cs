@@ -170,6 +170,8 @@ public class TSPowerAttack : TutorialStep
     
     private void RotateEnemy() 
     {
+        if (_enemy.Actions.Moving == null) return;
+
         Vector3 dif = _enemy.ObjTransform.InverseTransformPoint(_player.ObjTransform.position);
 
         // A target in front gives proportional turning; a target behind gives a full turn toward

@@ -41,6 +41,7 @@ public class JobTests
         var outsideEu = Game.Play(save, "wait 1;tap Settings;show", region: "en-US");
         Assert.Contains("scene 4", Game.LastShow(outsideEu));
         Assert.DoesNotContain("WithdrawConsent", Game.LastShow(outsideEu));
+        Assert.Contains("GdprDialog", Game.LastShow(Game.Play(save, "wait 1;show", region: "de-DE")));
     }
 
     [Fact]
@@ -321,6 +322,8 @@ public class JobTests
         File.WriteAllBytes(file, new byte[0]);
         Assert.Equal(0, Game.Saved(save).CurrentGold);
         Assert.False(File.Exists(file));
+        File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+        Assert.Equal(0, Game.Saved(save).CurrentGold);
 
         Game.Saved(save).CurrentGold = 5;
         GameData.GetGameData().Save();
@@ -359,6 +362,14 @@ public class JobTests
                 Assert.True(connected);
             });
         }
+        bool loaded = false;
+        Game.Run(type =>
+        {
+            var saver = type("CloudSaver");
+            Action load = () => saver.GetMethod("LoadData").Invoke(null, new object[] { (Action)(() => loaded = true) });
+            saver.GetMethod("Initialize").Invoke(null, new object[] { null, Enum.Parse(type("CloudSaveType"), "DontCloudSave"), load, null });
+        });
+        Assert.True(loaded);
         var accounts = File.ReadAllText(server);
         Assert.Contains("\"gamecenter:G:1\"", accounts);
         Assert.Contains("\"google:google-7\"", accounts);

@@ -42,6 +42,7 @@ public class BestScoreList : MonoBehaviour
         }
 
         LoadingSpinner.SetActive(true);
+        _topLeaderboard = _aroundLeaderboard = null;
 
         // This requests top plus around entries, so that when the player is near the top the list
         // can run on without a gap. With 3 and 3 it fetches the first 6 places.
@@ -78,17 +79,16 @@ public class BestScoreList : MonoBehaviour
 
     void OnLoaded()
     {
-        // Each callback calls this method, and it draws only once both lists are present. Results
-        // are never cleared, so a later Refresh can draw with one list from the previous
-        // statistic.
+        // Each callback calls this method, and it draws only once both lists of this Refresh are
+        // present.
         if (_topLeaderboard == null || _aroundLeaderboard == null) return;
 
         foreach (Transform child in transform) Destroy(child.gameObject);
 
         // Positions are zero-based. If the last entry around the player is above place
         // TopPlayersCount + AroundPlayersCount, the top list already covers the player. An empty
-        // around list throws here.
-        bool isClose = _aroundLeaderboard[_aroundLeaderboard.Count - 1].Position < TopPlayersCount + AroundPlayersCount;
+        // around list (the player has no score yet) shows the top list alone.
+        bool isClose = _aroundLeaderboard.Count == 0 || _aroundLeaderboard[_aroundLeaderboard.Count - 1].Position < TopPlayersCount + AroundPlayersCount;
         if (isClose)
         {
             foreach (PlayerLeaderboardEntry entry in _topLeaderboard) AddEntry(entry);

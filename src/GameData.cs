@@ -90,6 +90,7 @@ public class GameData
         get { return _currentProgress; }
         set
         {
+            value = Mathf.Clamp(value,0,60);
             if (_currentProgress != value && OnRaitingChanged!=null)
             {
                 OnRaitingChanged(value);

@@ -46,7 +46,7 @@ public class ProgressBar : MonoBehaviour
     private void UpdateNotMarquee()
     {
         var newProgress = (int)(Progress * _images.Length);
-        newProgress = Mathf.Clamp(newProgress, 0, _images.Length - 1);
+        newProgress = Mathf.Clamp(newProgress, 0, _images.Length);
         if (newProgress == _currentProgress) return;
         if (newProgress > 0 && newProgress <= _currentProgress) return;
         for (var i = 0; i < _images.Length; i++) _images[i].sprite = i < newProgress ? _spriteOn : _spriteOff;

@@ -99,7 +99,7 @@ namespace BattleGenerator{
 					TournamentAdapterStatic.IncreaseGameProgress(_gameProgress);
 					}
 					if(_notExecuted){
-						MediatorUnityAnalytics.SendEvent("Story_Win_"+(GameData.GetGameData().CurrentProgress+1), AnalyticEventOnBtnUp.dictionryForAnalityc);
+						MediatorUnityAnalytics.SendEvent("Story_Win_"+(_prevProgress+1), AnalyticEventOnBtnUp.dictionryForAnalityc);
 					}
 				}
 				if(_gameProgress==0&&_notExecuted){

@@ -83,8 +83,9 @@ namespace BattleGenerator
             color.a = b ? 1f : 0.5f;
             _btnFight.GetComponentInChildren<Text>().color = color;
 
-            // Records how much gold is missing for the in-app flow, either 0 or the 100 needed.
-            InAppsManager.difficitGold = b ? 0 : 100;
+            // Records how much gold is missing for the in-app flow: 0, or what is short of the 100
+            // needed.
+            InAppsManager.difficitGold = b ? 0 : 100 - GameData.GetGameData().CurrentGold;
         }
     }
 }

@@ -28,15 +28,15 @@ namespace BattleGenerator
             {
                 if (_instance == null)
                 {
-                    // This subscribes once, on the first access. The remote handler runs before
-                    // the null fallback, so it needs a loaded asset to copy from.
+                    // This subscribes once, on the first access. The remote handler runs after
+                    // the null fallback, so it always has an asset to copy from.
                     _instance = Resources.Load<TournamentAsset>("TournamentAsset");
-                    RemoteSettings.Updated += HandleRemoteUpdate;
-                    HandleRemoteUpdate();
                     if (_instance == null)
                     {
                         _instance = CreateInstance<TournamentAsset>();
                     }
+                    RemoteSettings.Updated += HandleRemoteUpdate;
+                    HandleRemoteUpdate();
                 }
                 return _instance;
             }
@@ -66,7 +66,7 @@ namespace BattleGenerator
                 String serializedBattle = RemoteSettings.GetString("battle" + i);
                 newAsset._battles[i] = new BattleParameters(serializedBattle, i);
             }
-            newAsset._afterStoryRewardDelta = RemoteSettings.GetInt("afterStoryRewardDelta", newAsset._afterStoryRewardDelta);
+            newAsset._afterStoryRewardDelta = RemoteSettings.GetInt("afterStoryRewardDelta", _instance._afterStoryRewardDelta);
             newAsset._battlesAfterStory = new BattleParameters[_instance._battlesAfterStory.Length];
             for (int i = 0; i < _instance._battlesAfterStory.Length; ++i)
             {

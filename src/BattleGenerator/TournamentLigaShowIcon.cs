@@ -49,10 +49,14 @@ namespace BattleGenerator
             GetComponent<Image>().sprite = _icons[Mathf.Clamp(liga, 0, _icons.Length - 1)];
 
             // From the last icon onward, colour tells leagues apart, read from a PlayerPrefs index
-            // (default 0).
+            // (default 0); below it the icon is not tinted.
             if (liga >= _icons.Length - 1)
             {
                 GetComponent<Image>().color = _colors[PlayerPrefs.GetInt("afterStoryColor" + _offset, 0)];
+            }
+            else
+            {
+                GetComponent<Image>().color = Color.white;
             }
         }
     }

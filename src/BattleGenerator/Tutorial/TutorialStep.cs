@@ -42,10 +42,10 @@ namespace BattleGenerator.Tutorial
         {
             OnStepFinished();
 
-            // With no _skipToStep the step stays active, though OnStepFinished has already run.
+            // The step stops either way; with no _skipToStep no other step starts.
+            gameObject.SetActive(false);
             if (_skipToStep != null)
             {
-                gameObject.SetActive(false);
                 _skipToStep.gameObject.SetActive(true);
             }
         }

@@ -38,10 +38,6 @@ public class TournamentBattlePanel : MonoBehaviour
     /// </summary>
     private static int _battleNum = -1;
 
-    public TournamentBattlePanel()
-    {
-    }
-
     public static void SetBattle(int btlNum)
     {
         _battleNum = btlNum;

@@ -16,10 +16,6 @@ namespace BattleGenerator
         [SerializeField]
         private GameObject[] _hideObjs = new GameObject[0];
 
-        public BtnDoubleGoldForAds()
-        {
-        }
-
         public void OnPointerUp(PointerEventData eventData)
         {
             // The connection check comes first so an offline player gets a network message instead

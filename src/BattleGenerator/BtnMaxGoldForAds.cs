@@ -18,10 +18,6 @@ namespace BattleGenerator
         [SerializeField]
         private RectTransform _objectForMove;
 
-        public BtnMaxGoldForAds()
-        {
-        }
-
         private void OnEnable()
         {
             // When every enemy was already killed the max reward adds nothing, so the button is

@@ -14,10 +14,6 @@ namespace BattleGenerator
         [SerializeField]
         private GameObject _btnsForSingle;
 
-        public ExitBtnsContainer()
-        {
-        }
-
         private void OnEnable()
         {
             // Null checks keep this from failing when no battle has been played yet.

@@ -17,10 +17,6 @@ namespace BattleGenerator
 
         private DZ_RPG_Engine.Weapon wpn;
 
-        public OnFailNWBuyMace()
-        {
-        }
-
         public void OnPointerUp(PointerEventData eventData)
         {
             // Reloads saved data so the ownership check sees the latest purchases.

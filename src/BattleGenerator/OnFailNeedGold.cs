@@ -27,10 +27,6 @@ namespace BattleGenerator
 
         private Weapon wpn;
 
-        public OnFailNeedGold()
-        {
-        }
-
         private void Start()
         {
 

@@ -19,10 +19,6 @@ namespace BattleGenerator
         private static int _failsCount = 0;
         private static int _currentBattle;
 
-        public OnFailNeedWeapon()
-        {
-        }
-
         private void OnEnable()
         {
             BattleSPCommandMatch comandMatch = StaticBattleGenerator.LastResult.StartParams as BattleSPCommandMatch;

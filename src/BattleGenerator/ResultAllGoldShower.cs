@@ -8,10 +8,6 @@ namespace BattleGenerator
     /// </summary>
     public class ResultAllGoldShower : MonoBehaviour
     {
-        public ResultAllGoldShower()
-        {
-        }
-
         private void OnEnable()
         {
             // Leaves the text unchanged when no result or handler exists.

@@ -8,10 +8,6 @@ namespace BattleGenerator
     /// </summary>
     public class ResultBtnNext : MonoBehaviour, IPointerUpHandler
     {
-        public ResultBtnNext()
-        {
-        }
-
         public void OnPointerUp(PointerEventData eventData)
         {
             SceneSwitcher.SwitchScene(Scene.MainMenu);

@@ -7,10 +7,6 @@ namespace BattleGenerator
     /// </summary>
     public class TournamentAfterStoryIndexRandomizer : MonoBehaviour
     {
-        public TournamentAfterStoryIndexRandomizer()
-        {
-        }
-
         private void Awake()
         {
             TournamentAdapterStatic.RandomizeIndexAfterStory();

@@ -14,10 +14,6 @@ namespace BattleGenerator
         [SerializeField]
         private Text _text1;
 
-        public TournamentLigaProgressShower()
-        {
-        }
-
         private void OnEnable()
         {
             GetComponent<Image>().fillAmount = TournamentAdapterStatic.GetCurrentLigaProgress();

@@ -20,10 +20,6 @@ namespace BattleGenerator
 
         private int _targetLiga = -1;
 
-        public TournamentLigaShowIcon()
-        {
-        }
-
         public void SetLiga(int liga)
         {
             _targetLiga = liga;

@@ -11,10 +11,6 @@ namespace BattleGenerator {
         [SerializeField]
         private int _cmd = 2;
 
-        public TournamentShowCmdCount()
-        {
-        }
-
         private void OnEnable()
         {
             if (_cmd == 1)

@@ -8,10 +8,6 @@ namespace BattleGenerator
     /// </summary>
     public class TournamentShowGold : MonoBehaviour
     {
-        public TournamentShowGold()
-        {
-        }
-
         private void OnEnable()
         {
             GetComponent<Text>().text = TournamentAdapterStatic.GetCurrentBattle().GoldReward.ToString();

@@ -8,10 +8,6 @@ namespace BattleGenerator
     /// </summary>
     public class TournamentShowIcon : MonoBehaviour
     {
-        public TournamentShowIcon()
-        {
-        }
-
         private void OnEnable()
         {
             GetComponent<Image>().sprite = TournamentAdapterStatic.GetCurrentBattle().Icon;

@@ -8,10 +8,6 @@ namespace BattleGenerator
     /// </summary>
     public class TournamentShowName : MonoBehaviour
     {
-        public TournamentShowName()
-        {
-        }
-
         private void OnEnable()
         {
             GetComponent<Text>().text = XLocalization.Get(TournamentAdapterStatic.GetCurrentBattle().Name);

@@ -7,10 +7,6 @@ namespace BattleGenerator {
     /// </summary>
     public class TournamentShowText : MonoBehaviour
     {
-        public TournamentShowText()
-        {
-        }
-
         private void OnEnable()
         {
             GetComponent<Text>().text = XLocalization.Get(TournamentAdapterStatic.GetCurrentBattle().Hystory);

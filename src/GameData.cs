@@ -95,7 +95,7 @@ public class GameData
             {
                 OnRaitingChanged(value);
             }
-            _currentProgress = Mathf.Clamp(value,0,60);
+            _currentProgress = value;
         }
     }
 

@@ -41,7 +41,6 @@ public class ReviveCharacterDialog : MonoBehaviour
     void UpdateEnoughGold()
     {
         GoldCostText.text = GoldCost.ToString();
-        var enoughGold = GameData.GetGameData().CurrentGold >= GoldCost;
     }
 
     private bool _tryStanding;

@@ -136,10 +136,9 @@ namespace BattleGenerator
 			}
 		}
 		private void SpawnCharacterInRandomPoint(HumanCharacter humChar,Transform spawnPoint,int fraction){
-			Transform namehim=spawnPoint;
 			humChar.FractionMask=fraction;
-			humChar.Position = namehim.position;
-			humChar.Orientation=namehim.rotation;
+			humChar.Position = spawnPoint.position;
+			humChar.Orientation=spawnPoint.rotation;
 			humChar.CurrentHealth=humChar.MaxHealth;
 			humChar.CurrentEndurence=humChar.MaxEndurence;
 			InteractiveObject inter=AdapterRPGtoTPC.SpawnerRPGObjects.Spawn (humChar);

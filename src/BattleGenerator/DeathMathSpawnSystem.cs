@@ -103,20 +103,20 @@ namespace BattleGenerator
 		/// 11 failures it gives up and the fighter is retried on a later call.
 		/// </summary>
 		private void SpawnCharacterInRandomPoint(HumanCharacter humChar){
-			Transform namehim=null;
+			Transform spawnPoint=null;
 			int tries=0;
 			do {
 				int index = Random.Range (0, transform.childCount);
-				namehim=transform.GetChild(index);
+				spawnPoint=transform.GetChild(index);
 				if(tries++>10){
 					return;
 				}
-			} while(!IsAcceptableSpawnPoint(namehim));
+			} while(!IsAcceptableSpawnPoint(spawnPoint));
 			// Each spawned fighter gets its own fraction, so all fight each other.
 			humChar.FractionMask=_fractionIndex;
 			_fractionIndex++;
-			humChar.Position = namehim.position;
-			humChar.Orientation=namehim.rotation;
+			humChar.Position = spawnPoint.position;
+			humChar.Orientation=spawnPoint.rotation;
 			humChar.CurrentHealth=humChar.MaxHealth;
 			humChar.CurrentEndurence=humChar.MaxEndurence;
 			InteractiveObject inter=AdapterRPGtoTPC.SpawnerRPGObjects.Spawn (humChar);

@@ -53,7 +53,7 @@ namespace BattleGenerator
                             {
                                 if (w.Weapon_Type == WeaponType.CloseCombat || w.Weapon_Type == WeaponType.TwoHanded)
                                 {
-                                    // Only close-combat and handgun weapons count; the last one
+                                    // Only close-combat and two-handed weapons count; the last one
                                     // found wins.
                                     powerPlayer = MathFunctions.WeaponAttackPower(w.Length, w.Mass) * MathFunctions.AttackPowerMultiplier(war.MaxSterngth);
                                 }

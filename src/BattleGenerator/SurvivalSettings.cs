@@ -76,16 +76,16 @@ namespace BattleGenerator
 
         void CheckEnoughGold()
         {
-            bool b = GameData.GetGameData().CurrentGold >= 100;
+            bool enoughGold = GameData.GetGameData().CurrentGold >= 100;
 
-            _btnFight.GetComponent<Image>().color = new Color(1f, 1f, 1f, b? 1f : 0.5f);
+            _btnFight.GetComponent<Image>().color = new Color(1f, 1f, 1f, enoughGold? 1f : 0.5f);
             Color color = _btnFight.GetComponentInChildren<Text>().color;
-            color.a = b ? 1f : 0.5f;
+            color.a = enoughGold ? 1f : 0.5f;
             _btnFight.GetComponentInChildren<Text>().color = color;
 
             // Records how much gold is missing for the in-app flow: 0, or what is short of the 100
             // needed.
-            InAppsManager.difficitGold = b ? 0 : 100 - GameData.GetGameData().CurrentGold;
+            InAppsManager.difficitGold = enoughGold ? 0 : 100 - GameData.GetGameData().CurrentGold;
         }
     }
 }

@@ -211,7 +211,7 @@ namespace BattleGenerator
         /// </summary>
         private void ShowReviveDialog()
         {
-            var reanimationDialog = Instantiate(ReviveDialogPrefab);
+            Instantiate(ReviveDialogPrefab);
         }
 
         private void Update()

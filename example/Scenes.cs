@@ -10,7 +10,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 /// <summary>
-/// The scenes of the build, each holding only what its jobs use, wired as the Unity scene is.
+/// The scenes of the build, each holding only what the game uses there, wired as the Unity scene is.
 /// </summary>
 static class Scenes
 {

@@ -6,12 +6,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test a job, played through the example as a user plays it.
+/// One test for each thing the game does, played through the example as a user plays it.
 /// </summary>
-public class JobTests
+public class PlayTests
 {
     [Fact]
-    public void Job01_StartOpensTutorialOnFirstRunThenMenu()
+    public void StartOpensTutorialOnFirstRunThenMenu()
     {
         var save = Game.NewSave();
         var first = Game.Play(save, "wait 1;show;tap Accept;wait 1;show", region: null);
@@ -25,7 +25,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_GdprConsentAcceptPrivacyLinkAndWithdraw()
+    public void GdprConsentAcceptPrivacyLinkAndWithdraw()
     {
         var save = Game.NewSave();
         var first = Game.Play(save, "wait 0.5;show;tap PrivacyPolicy;tap Accept;wait 1;show", region: "de-DE");
@@ -45,7 +45,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job03_TutorialTeachesEachActionThenOpensMenu()
+    public void TutorialTeachesEachActionThenOpensMenu()
     {
         var save = Game.NewSave();
         var played = Game.Play(save, "wait 2;tap Attack;wait 4;show;axis Horizontal 1;wait 1;axis Horizontal 0;wait 2;show;hold Attack 1;wait 3;"
@@ -64,7 +64,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job04_TournamentMapShowsLeaguesAndBrowsesBattles()
+    public void TournamentMapShowsLeaguesAndBrowsesBattles()
     {
         var save = Game.Save(d => d.CurrentProgress = 6);
         var map = Game.Play(save, "wait 1;show;tap League2;show;tap Prev;show;tap Next;show");
@@ -84,7 +84,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_StoryTeamBattleIsWonByAttackingAndLostByWaiting()
+    public void StoryTeamBattleIsWonByAttackingAndLostByWaiting()
     {
         var save = Game.Save();
         var won = Game.Play(save, "wait 1;tap Fight;wait 1;" + Game.Times(14, "tap Attack;wait 0.5") + "wait 3;show");
@@ -101,7 +101,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_StoryFreeForAllIsWonByAttacking()
+    public void StoryFreeForAllIsWonByAttacking()
     {
         var save = Game.Save(d => d.CurrentProgress = 2);
         var won = Game.Play(save, "wait 1;tap Fight;wait 1;" + Game.Times(80, "tap Attack;wait 0.5") + "show");
@@ -111,7 +111,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job07_ReviveForGoldThenDoubleCostThenShopThenVideo()
+    public void ReviveForGoldThenDoubleCostThenShopThenVideo()
     {
         var save = Game.Save(d => d.CurrentGold = 30);
         var played = Game.Play(save, "wait 1;tap Fight;wait 40;show;tap ReviveForGold;wait 0.5;show;wait 60;tap ReviveForGold;wait 0.2;show;"
@@ -127,7 +127,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_ResultScreenPaysDoubleAndMaxRewardForVideosAndAsksForRating()
+    public void ResultScreenPaysDoubleAndMaxRewardForVideosAndAsksForRating()
     {
         var save = Game.Save(d => { d.CurrentProgress = 3; d.MainCharacter.MaxHealth = 100; d.MainCharacter.MaxSterngth = 30; });
         var played = Game.Play(save, "wait 1;tap Fight;wait 25;axis Vertical 1;wait 2;axis Vertical 0;" + Game.Times(30, "tap Attack;wait 0.5")
@@ -148,7 +148,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job09_LossOnBattle12OffersTheMaceForGoldOrVideo()
+    public void LossOnBattle12OffersTheMaceForGoldOrVideo()
     {
         var save = Game.Save(d => { d.CurrentProgress = 11; d.CurrentGold = 50; });
         var played = Game.Play(save, "wait 1;tap Fight;wait 70;tap GiveUp;wait 4;show;tap MaceForVideo;wait 0.5;show");
@@ -167,7 +167,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_PauseResumeAndLeaveStoryAndSurvival()
+    public void PauseResumeAndLeaveStoryAndSurvival()
     {
         var save = Game.Save(d => d.CurrentGold = 100);
         var played = Game.Play(save, "wait 1;tap Fight;wait 1;tap Pause;wait 1;show;tap Resume;wait 0.5;show;tap Pause;tap Leave;wait 1;show;"
@@ -202,7 +202,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_SurvivalWavesPayGoldUntilDeathAndKeepBestScores()
+    public void SurvivalWavesPayGoldUntilDeathAndKeepBestScores()
     {
         var save = Game.Save(d => { Veteran(d); d.CurrentGold = 50; });
         var played = Game.Play(save, "wait 1;tap Survival;show;tap FreeGold;tap WatchVideo;tap Great;show;tap SurvivalFight;wait 1;"
@@ -222,7 +222,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_BestScoresShowTopAndAroundMeOrTheLocalBest()
+    public void BestScoresShowTopAndAroundMeOrTheLocalBest()
     {
         var save = Game.Save(d => { d.BestSurvivalTime = 125; d.BestSurvivalKills = 9; });
         var others = string.Join(",", Enumerable.Range(1, 8).Select(i =>
@@ -243,7 +243,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job13_ShopSellsGoldAndStarterPacksOnlyWhenPaid()
+    public void ShopSellsGoldAndStarterPacksOnlyWhenPaid()
     {
         var unpaid = Game.Play(Game.Save(), "wait 1;tap Shop;show;tap ClosePacks;tap Gold1000;wait 0.3;show");
         Assert.Contains("StarterPackLow [button]", unpaid.Split("> show")[1]);
@@ -271,7 +271,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_DeficitPanelSellsTheSmallestPackThatCovers()
+    public void DeficitPanelSellsTheSmallestPackThatCovers()
     {
         var save = Game.Save();
         var played = Game.Play(save, "wait 1;tap Fight;wait 40;tap ReviveForGold;wait 0.1;show;tap BuyDeficit;wait 0.3;show;tap Collect;tap ReviveForGold;wait 0.5;show",
@@ -285,7 +285,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job15_FreeGoldForAVideoEveryThreeHours()
+    public void FreeGoldForAVideoEveryThreeHours()
     {
         var save = Game.Save();
         var played = Game.Play(save, "wait 1;tap Shop;tap ClosePacks;ads off;wait 0.1;tap VideoLocked;show;tap CloseAdError;net off;wait 0.1;tap VideoLocked;show;"
@@ -300,7 +300,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job16_SaveLoadsBackMigratesOldKeysAndClears()
+    public void SaveLoadsBackMigratesOldKeysAndClears()
     {
         var save = Game.NewSave();
         var data = Game.Saved(save);
@@ -332,7 +332,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job17_CloudSaveRestoresAReinstallAndLogsInEveryWay()
+    public void CloudSaveRestoresAReinstallAndLogsInEveryWay()
     {
         var save = Game.Save();
         var played = Game.Play(save, "wait 1;tap Fight;wait 1;" + Game.Times(14, "tap Attack;wait 0.5") + "wait 3");
@@ -379,7 +379,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job18_MenuPreviewWearsTheGearAndTurnsByDrag()
+    public void MenuPreviewWearsTheGearAndTurnsByDrag()
     {
         var played = Game.Play(Game.Save(Veteran), "wait 1;show;drag 150;show;wait 3;show");
         var shows = played.Split("> show");
@@ -389,7 +389,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job19_SlowBattleAsksOnceToLowerTheQuality()
+    public void SlowBattleAsksOnceToLowerTheQuality()
     {
         var save = Game.Save();
         var played = Game.Play(save, "fps 15;wait 1;tap Fight;wait 1;" + Game.Times(14, "tap Attack;wait 0.5") + "wait 4;show;tap Ok;tap Next;wait 1;tap Fight;wait 1;"
@@ -401,7 +401,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job20_RemoteSettingsReplaceTheStoryAndAfterStoryBattlesGoOn()
+    public void RemoteSettingsReplaceTheStoryAndAfterStoryBattlesGoOn()
     {
         string Remote(int version)
         {
@@ -425,7 +425,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job21_UiEffectsPulseSpinCloseKeepAwakeAndHint()
+    public void UiEffectsPulseSpinCloseKeepAwakeAndHint()
     {
         var tutorial = Game.Play(Game.NewSave(), "wait 1.5;show;wait 0.3;show");
         Assert.Contains("ClickHint(Clone)", tutorial.Split("> show")[1]);
@@ -441,7 +441,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job22_DevelopersTestArenaSpawnsKillsDressesAndExports()
+    public void DevelopersTestArenaSpawnsKillsDressesAndExports()
     {
         var table = Application.dataPath + "\\BotConfigurationTest.txt";
         File.Delete(table);

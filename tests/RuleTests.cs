@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The rules the jobs rest on: items and slots, the tournament, battle results, the starter
+/// The rules the game rests on: items and slots, the tournament, battle results, the starter
 /// packs, the cloud save's fields and uploads, the region check and the loading bar.
 /// </summary>
 public class RuleTests
